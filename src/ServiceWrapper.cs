@@ -1,0 +1,23 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Abre el canal de sesion hacia el servidor de aplicaciones
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        /// <summary>
+        /// valueA is the application server's host name and valueB its TCP port. The channel is
+        /// created over net.tcp without security, which gives the session that the contract needs.
+        /// </summary>
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            Channel = factory.CreateChannel();
+        }
+
+        public T Channel { get; private set; }
+    }
+}
