@@ -180,18 +180,18 @@ namespace ServiceGateway
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] olParams;
-            // Any value that is not DBNull is cast straight to object[]. A scalar causes an
-            // InvalidCastException, which the general catch turns into a COMException.
-            if (!(Data is DBNull))
-                olParams = (object[])Data;
-            else
-            {
-                olParams = new object[1];
-                olParams[0] = "";
-            }
+            object[] olParams = null;
             try
             {
+                // Any value that is not DBNull is cast straight to object[]. A scalar causes an
+                // InvalidCastException, which the general catch turns into a COMException.
+                if (!(Data is DBNull))
+                    olParams = (object[])Data;
+                else
+                {
+                    olParams = new object[1];
+                    olParams[0] = "";
+                }
                 return com.AS_DataRequest(ProviderName, olParams);
             }
             catch (System.ServiceModel.FaultException Fa)
