@@ -107,14 +107,12 @@ namespace ServiceGateway
                 else
                     return result;
             }
-            catch (TimeoutException )
+            catch (TimeoutException Te)
             {
+                // The server may already have applied the delta, so it is not sent again: the
+                // channel is rebuilt and the timeout is reported.
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
-                if (result == null)
-                    return DBNull.Value;
-                else
-                    return result;
+                throw (new COMException (Te.GetType().FullName +Message));
             }
             catch (System.Exception E)
             {
@@ -547,14 +545,12 @@ namespace ServiceGateway
                 pDataOUT = arrDatosOUT;
                 return iError;
             }
-            catch (TimeoutException )
+            catch (TimeoutException Te)
             {
+                // The server may already have run the statement, so it is not sent again: the
+                // channel is rebuilt and the timeout is reported.
                 InicializaServer();
-                object[] arrDatosIN = (object[])pDataIN;
-                object[] arrDatosOUT;
-                int iError = this.com.EjecutarSQL(arrDatosIN, out arrDatosOUT, out pStError);
-                pDataOUT = arrDatosOUT;
-                return iError;
+                throw (new COMException(Te.GetType().FullName + "  "+Message));
             }
             catch (Exception E)
             {

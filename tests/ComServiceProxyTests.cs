@@ -145,8 +145,11 @@ public class ComServiceProxyTests : IDisposable
     [Fact]
     public void LostConnectionReconnectsAndReplaysLogin()
     {
+        // Under Mono the first call after a restart times out. A timed-out write may have reached the
+        // server, so it is reported and not sent again; the login is replayed and the next call goes through.
         ComServiceProxy proxy = Connect();
         Restart();
+        Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => Apply(proxy, "tras reconexion")).Message);
         Apply(proxy, "tras reconexion");
 
         proxy = Connect();
@@ -158,6 +161,7 @@ public class ComServiceProxyTests : IDisposable
         Restart();
         object data;
         string error;
+        Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error)).Message);
         Assert.Equal(0, proxy.EjecutarSQL(new object[] { "SELECT 1" }, out data, out error));
         Assert.Equal(new object[] { "SELECT 1" }, data);
 
