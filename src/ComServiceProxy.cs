@@ -62,8 +62,7 @@ namespace ServiceGateway
             Set_Appserver(g_valueA, g_valueB);
             // Reconnection replays the stored login data. Login returns 1 for failure, so the
             // message the server gave is raised and the retried call never runs. If the service is
-            // unreachable again, ProgramLogin returns 0 and the caller retries on a channel that
-            // may still fail.
+            // unreachable again, ProgramLogin returns 1 as well and the connection error is raised.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -333,17 +332,17 @@ namespace ServiceGateway
             }
             catch (CommunicationException Ce)
             {
-                // The output is the boxed integer 0, not an array. Callers must check the error
-                // text before they use it as data.
+                // The failure code 1 is returned, as for a refused login. The output is the boxed
+                // integer 0, not an array.
                 p_data_out = 0;
                 p_txtError = Ce.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException Te)
             {
                 p_data_out = 0;
                 p_txtError = Te.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception E)
             {

@@ -171,7 +171,7 @@ public class ComServiceProxyTests : IDisposable
 
         proxy = Connect();
         host.Close();
-        Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana" }, out data, out error));
+        Assert.Equal(1, proxy.ProgramLogin(new object[] { "ana" }, out data, out error));
         Assert.Equal(0, data);
         Assert.NotEqual("", error);
     }
