@@ -74,8 +74,10 @@ namespace ServiceGateway
             // the same settings.
             g_valueA=valueA;
             g_valueB=valueB;
-            // The previous channel is replaced without being closed or aborted. Dispose only ever
-            // sees the latest channel.
+            // The previous channel is aborted, not closed, as it may be faulted or its server gone,
+            // and then replaced. Dispose only ever sees the latest channel.
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             this.com =  new ServiceWrapper<ServiceGateway.ServiceReference.IDataService>(valueA, valueB).Channel;
         }
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)

@@ -16,6 +16,8 @@ namespace KactusDiscovery
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
             Channel = factory.CreateChannel();
+            // The factory serves this one channel, so it goes when the channel is closed or aborted.
+            ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
         }
 
         public T Channel { get; private set; }
