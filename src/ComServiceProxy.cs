@@ -11,7 +11,7 @@ namespace ServiceGateway
 	[ComVisible( true )]
 	public interface IComServiceProxy
 	{
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string host, string port);
 		int         ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -40,8 +40,8 @@ namespace ServiceGateway
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ServiceGateway
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Reconnection replays the stored login data. Login returns 1 for failure, so the
             // message the server gave is raised and the retried call never runs. If the service is
             // unreachable again, ProgramLogin returns 1 as well and the connection error is raised.
@@ -68,17 +68,17 @@ namespace ServiceGateway
                 throw new COMException(g_Txterror);
             }
         }
-        public void Set_Appserver( string valueA, string valueB )
+        public void Set_Appserver( string host, string port )
         {
             // The endpoint values are kept so that InicializaServer can build a new channel with
             // the same settings.
-            g_valueA=valueA;
-            g_valueB=valueB;
+            g_host=host;
+            g_port=port;
             // The previous channel is aborted, not closed, as it may be faulted or its server gone,
             // and then replaced. Dispose only ever sees the latest channel.
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();
-            this.com =  new ServiceWrapper<ServiceGateway.ServiceReference.IDataService>(valueA, valueB).Channel;
+            this.com =  new ServiceWrapper<ServiceGateway.ServiceReference.IDataService>(host, port).Channel;
         }
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {

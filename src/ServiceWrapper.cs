@@ -8,13 +8,13 @@ namespace KactusDiscovery
     public class ServiceWrapper<T>
     {
         /// <summary>
-        /// valueA is the application server's host name and valueB its TCP port. The channel is
+        /// host is the application server's host name and port its TCP port. The channel is
         /// created over net.tcp without security, which gives the session that the contract needs.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
             // The factory serves this one channel, so it goes when the channel is closed or aborted.
             ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
