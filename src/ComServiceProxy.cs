@@ -476,8 +476,7 @@ namespace ServiceGateway
             try
             {
                 object[] arrDatosIN = (object[])pDataIN;
-                int iError = this.com.GenerarRMT( arrDatosIN);
-                return iError;
+                return this.com.GenerarRMT( arrDatosIN);
             }
             catch (FaultException Fa)
             {
